@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Prefixes every message with the tag so screenshot helper logs can be filtered.
+/// </summary>
+public class SSHDebug
+{
+    static string tag = "[Screenshot Helper] ";
+    public static void Log(string message)
+    {
+        Debug.Log(tag + message);
+    }
+    public static void LogWarning(string message)
+    {
+        Debug.LogWarning(tag + message);
+    }
+    public static void LogError(string message)
+    {
+        Debug.LogError(tag + message);
+    }
+}

@@ -83,13 +83,15 @@ public class Host
         if (!go.activeSelf) return;
         var line = new string(' ', depth * 2) + go.name;
         var text = go.GetComponent<Text>();
-        if (text != null && text.text != "") line += " \"" + text.text + "\"";
+        if (text != null && text.text != "") line += " \"" + text.text.Replace("\n", "\\n") + "\"";
         var image = go.GetComponent<Image>();
         if (image?.sprite != null) line += " sprite=" + (image.sprite.name != "" ? image.sprite.name : image.sprite.texture.width + "x" + image.sprite.texture.height);
         var button = go.GetComponent<Button>();
         if (button != null) line += button.IsInteractable() ? " [button]" : " [button, not interactable]";
         var animator = go.GetComponent<Animator>();
         if (animator?.state != null) line += " anim=" + animator.state;
+        var scroll = go.GetComponent<ScrollRect>();
+        if (scroll != null) line += " scroll=" + scroll.normalizedPosition;
         var camera = go.GetComponent<Camera>();
         if (camera != null) line += " background=" + camera.backgroundColor;
         var group = go.GetComponent<CanvasGroup>();

@@ -192,6 +192,10 @@ public class LogicController : MonoBehaviour
 
     public void TakeDebugScreenshot()
     {
+        ShotSize shotSize = new ShotSize(Screen.width, Screen.height);
+        string fileName = shotSize.GetFileNameBase() + ".png";
+        ScreenCapture.CaptureScreenshot(fileName);
+        SSHDebug.Log("Screenshot " + shotSize + " saved as " + fileName);
     }
 
     /* Data */
@@ -688,6 +692,7 @@ public class LogicController : MonoBehaviour
         adsController.AdLevelRequest();
 
         uiController.GameSetUi(dataSelectedLevel.GetLevelId());
+        uiController.StateLoadingTips();
     }
 
     public void SetStateGameFromLoading()
@@ -988,6 +993,8 @@ public class LogicController : MonoBehaviour
             gameRunning = true;
         }
 
+        // The modal hides before the callback runs, so a follow-up modal it opens stays shown.
+        uiController.ModalHide();
         if (response == true)
         {
             if (modalActionOk != null) { modalActionOk(); }
@@ -996,7 +1003,6 @@ public class LogicController : MonoBehaviour
         {
             if (modalActionNo != null) { modalActionNo(); }
         }
-        uiController.ModalHide();
     }
 
     private void CancelModalInvokes()
@@ -1056,10 +1062,11 @@ public class LogicController : MonoBehaviour
         {
             audioController.PlayButtonSfx();
 
-            // The size and format given here are replaced by LoadImage. The texture is destroyed
-            // right away, so nothing is kept.
+            // The size and format given here are replaced by LoadImage. The picture is saved as a PNG
+            // file in the persistent data path before the texture is destroyed.
             Texture2D texture2D = new Texture2D(720, 510, TextureFormat.RGB24, false);
             texture2D.LoadImage(Resources.Load<TextAsset>("level_" + dataSelectedLevel.GetLevelId() + "_b").bytes);
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "level_" + dataSelectedLevel.GetLevelId() + ".png"), texture2D.EncodeToPNG());
             Destroy(texture2D);
             SetModal(ModalCodes.PictureDownloaded);
         }

@@ -15,7 +15,7 @@ namespace UnityEngine
 {
     public static class Screen
     {
-        static bool full;
+        internal static bool full;
 
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;

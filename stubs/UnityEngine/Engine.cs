@@ -47,7 +47,7 @@ namespace UnityEngine
         public static void Reset()
         {
             roots.Clear(); pendingDestroy.Clear(); invokes.Clear(); reportedSizes.Clear();
-            Time.time = 0f; Time.deltaTime = 0f;
+            Time.time = 0f; Time.deltaTime = 0f; Screen.full = false;
             Input.Set(null, null);
             PlayerPrefs.Unload();
         }

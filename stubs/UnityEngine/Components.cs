@@ -68,19 +68,16 @@ namespace UnityEngine
     /// <summary>A root canvas spans the screen at its scale factor, which its CanvasScaler sets.</summary>
     public class Canvas : Behaviour
     {
-        float factor = 1f;
-
         public float scaleFactor
         {
             get
             {
                 var scaler = GetComponent<UI.CanvasScaler>();
-                if (scaler == null) return factor;
+                if (scaler == null) return 1f;
                 var r = scaler.referenceResolution;
                 float logWidth = (float)Math.Log(Screen.width / r.x, 2), logHeight = (float)Math.Log(Screen.height / r.y, 2);
                 return (float)Math.Pow(2, logWidth + (logHeight - logWidth) * scaler.matchWidthOrHeight);
             }
-            set { factor = value; }
         }
     }
 

@@ -165,12 +165,11 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
-            this.width = width; this.height = height; format = textureFormat;
+            this.width = width; this.height = height;
         }
 
         public int width { get; internal set; }
         public int height { get; internal set; }
-        public TextureFormat format { get; internal set; }
     }
 
     /// <summary>Reads a PNG's size from its header; no pixels are decoded or drawn.</summary>
@@ -183,7 +182,6 @@ namespace UnityEngine
             if (data == null || data.Length < 24 || !data.Take(8).SequenceEqual(signature)) return false;
             tex.width = BigEndian(data, 16);
             tex.height = BigEndian(data, 20);
-            tex.format = TextureFormat.RGB24;
             tex.png = data;
             return true;
         }

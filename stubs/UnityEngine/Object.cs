@@ -63,9 +63,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
         public Transform transform { get; private set; }
-        public GameObject gameObject { get { return this; } }
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] types)
         {
@@ -215,20 +212,12 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool isEnabled = true;
         internal bool awoken, onEnabled, started;
 
-        public bool enabled
-        {
-            get { return isEnabled; }
-            set
-            {
-                isEnabled = value;
-                if (value) Activate(); else if (onEnabled) { onEnabled = false; Call("OnDisable"); }
-            }
-        }
+        /// <summary>Nothing disables a component here, so each is enabled.</summary>
+        public bool enabled { get { return true; } }
 
-        public bool isActiveAndEnabled { get { return isEnabled && onEnabled && go.activeInHierarchy; } }
+        public bool isActiveAndEnabled { get { return onEnabled && go.activeInHierarchy; } }
 
         internal override Component CloneFor(GameObject owner)
         {
@@ -241,7 +230,7 @@ namespace UnityEngine
         {
             if (!go.activeInHierarchy) return;
             if (!awoken) { awoken = true; Call("Awake"); }
-            if (isEnabled && !onEnabled && go.activeInHierarchy) { onEnabled = true; Call("OnEnable"); }
+            if (!onEnabled && go.activeInHierarchy) { onEnabled = true; Call("OnEnable"); }
         }
 
         internal override void Deactivate()

@@ -32,14 +32,13 @@ namespace UnityEngine.UI
 
     /// <summary>
     /// A normalized position of 0 shows the content's left or bottom edge, 1 its right or top;
-    /// content no larger than the viewport keeps its place at 0.
+    /// content no larger than the ScrollRect's own rect keeps its place at 0.
     /// </summary>
     public class ScrollRect : Behaviour
     {
         Vector2 position;
 
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
 
         public Vector2 normalizedPosition
         {
@@ -62,7 +61,7 @@ namespace UnityEngine.UI
         void Apply()
         {
             if (content == null) return;
-            var view = (viewport ?? (RectTransform)transform).ScreenRect();
+            var view = ((RectTransform)transform).ScreenRect();
             var bounds = content.ScreenRect();
             var hidden = bounds.size - view.size;
             var shift = view.min - Vector2.Scale(position, hidden) - bounds.min;

@@ -42,7 +42,13 @@ public class JobTests
         Assert.Null(Play.Find("main_button_start"));
         play.Run("click main_button_quit_cancel", "wait 0.5");
         Assert.NotNull(Play.Find("main_button_start"));
-        play.Run("click main_button_settings", "wait 1", "click settings_button_back", "wait 1");
+        play.Run("click main_button_settings", "wait 0.1");
+        Assert.False(play.Logic.TakeInput());
+        play.Run("wait 0.5");
+        Assert.True(play.Logic.TakeInput());
+        Assert.True(play.Ui.view_settings.activeSelf);
+        Assert.False(play.Ui.view_main.activeSelf);
+        play.Run("click settings_button_back", "wait 1");
         Assert.Equal("main", play.View);
         play.Run("click main_button_quit", "wait 0.5");
         Assert.Contains("[quit]", play.Run("click main_button_quit_confirm"));

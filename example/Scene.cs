@@ -85,7 +85,7 @@ public static class Scene
         {
             var parts = f.Name.Split('_');
             bool isView = parts.Length == 2;
-            var parent = isView ? (f.Name == "view_modal" ? front : safeArea) : ((GameObject)typeof(UiController).GetField("view_" + parts[1]).GetValue(ui)).transform;
+            var parent = isView ? (f.Name == "view_modal" ? front : safeArea) : Field<GameObject>(ui, "view_" + parts[1]).transform;
             var go = Ui(f.Name.Substring(5), parent);
             if (isView || f.Name.Contains("_group_")) Stretch(go);
             else Place(go, new Vector2(.5f, 1), new Vector2(0, -100), new Vector2(100, 100));
@@ -121,8 +121,8 @@ public static class Scene
 
         foreach (var side in new[] { "a", "b" })
         {
-            var scroll = (ScrollRect)typeof(UiController).GetField("view_game_mask_" + side + "_scroll").GetValue(ui);
-            var image = (Image)typeof(UiController).GetField("view_game_image_" + side).GetValue(ui);
+            var scroll = Field<ScrollRect>(ui, "view_game_mask_" + side + "_scroll");
+            var image = Field<Image>(ui, "view_game_image_" + side);
             scroll.transform.SetParent(surface.transform, false);
             var mask = (RectTransform)scroll.transform;
             mask.anchorMin = new Vector2(0, .5f); mask.anchorMax = new Vector2(1, .5f);
@@ -135,13 +135,13 @@ public static class Scene
             scroll.content = (RectTransform)image.transform;
             for (int i = 1; i <= 5; i++)
             {
-                var hit = (GameObject)typeof(UiController).GetField("view_game_hit_" + side + "_" + i).GetValue(ui);
+                var hit = Field<GameObject>(ui, "view_game_hit_" + side + "_" + i);
                 hit.tag = "GameDifference";
                 hit.transform.SetParent(image.transform, false);
                 Place(hit, Vector2.zero, Vector2.zero, new Vector2(80, 80));
                 hit.AddComponent<AnimatorOnEnableState>();
             }
-            var miss = (GameObject)typeof(UiController).GetField("view_game_miss_" + side).GetValue(ui);
+            var miss = Field<GameObject>(ui, "view_game_miss_" + side);
             miss.transform.SetParent(image.transform, false);
             Place(miss, new Vector2(.5f, .5f), Vector2.zero, new Vector2(60, 60));
             miss.GetComponent<Image>().raycastTarget = false;
@@ -302,6 +302,8 @@ public static class Scene
         var rt = (RectTransform)go.transform;
         rt.anchorMin = rt.anchorMax = anchor; rt.anchoredPosition = position; rt.sizeDelta = size;
     }
+
+    static T Field<T>(UiController ui, string name) { return (T)typeof(UiController).GetField(name).GetValue(ui); }
 
     static Sprite Sprite(string name) { return new Sprite { name = name }; }
 

@@ -59,7 +59,7 @@ namespace UnityEngine
 
         public static Camera main
         {
-            get { return Engine.All().Where(g => g.CompareTag("MainCamera") && g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled); }
+            get { return Engine.All().Where(g => g.CompareTag("MainCamera") && g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null); }
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position) { return position; }

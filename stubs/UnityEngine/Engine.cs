@@ -100,17 +100,13 @@ namespace UnityEngine
                 if (obj is GameObject go)
                 {
                     if (go.activeInHierarchy) go.Deactivate();
-                    foreach (var g in Tree(go))
+                    foreach (var g in Tree(go).ToList())
+                    {
                         foreach (var c in g.components) { c.Call("OnDestroy"); c.destroyed = true; }
-                    foreach (var g in Tree(go).ToList()) g.destroyed = true;
+                        g.destroyed = true;
+                    }
                     var parent = go.transform.parentT;
                     if (parent != null) parent.children.Remove(go.transform); else roots.Remove(go);
-                }
-                else if (obj is Component c)
-                {
-                    c.Deactivate();
-                    c.gameObject.components.Remove(c);
-                    c.destroyed = true;
                 }
                 else obj.destroyed = true;
             }

@@ -13,7 +13,7 @@ namespace UnityEngine.EventSystems
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             var hits = Engine.All().Where(g => g.activeInHierarchy && g.transform is RectTransform)
-                .Where(g => g.GetComponents<Image>().Any(i => i.raycastTarget && i.enabled))
+                .Where(g => g.GetComponents<Image>().Any(i => i.raycastTarget))
                 .Where(g => ((RectTransform)g.transform).ScreenRect().Contains(eventData.position))
                 .Select(g => new RaycastResult { gameObject = g }).Reverse();
             raycastResults.AddRange(hits);

@@ -214,9 +214,6 @@ namespace UnityEngine
     {
         internal bool awoken, onEnabled, started;
 
-        /// <summary>Nothing disables a component here, so each is enabled.</summary>
-        public bool enabled { get { return true; } }
-
         public bool isActiveAndEnabled { get { return onEnabled && go.activeInHierarchy; } }
 
         internal override Component CloneFor(GameObject owner)

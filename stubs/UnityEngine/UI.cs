@@ -27,7 +27,7 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
         public bool interactable { get; set; } = true;
 
-        public bool IsInteractable() { return interactable && enabled; }
+        public bool IsInteractable() { return interactable; }
     }
 
     /// <summary>

@@ -179,11 +179,11 @@ public class JobTests
     public void Game_HitMissHintsTimerZoomAndDebugKeys()
     {
         var play = new Play().ToGame();
-        Assert.Contains("[audio] sfx_hit_1", play.Taps(Play.Tap(100, 400)));
+        Assert.Contains("[audio] sfx_hit_1", play.Run(Play.Tap(100, 400)));
         Assert.Equal("trigger show", play.Ui.view_game_hit_b_1.GetComponent<Animator>().state);
         Assert.NotNull(Play.Find("game_icon_hit_1"));
 
-        var miss = play.Taps(Play.Tap(360, 20));
+        var miss = play.Run(Play.Tap(360, 20));
         Assert.Contains("[audio] sfx_miss", miss);
         Assert.Contains("[vibrate]", miss);
         Assert.Null(Play.Find("game_icon_life_3"));
@@ -212,7 +212,7 @@ public class JobTests
     public void Pause_ResumeRestoresMarksHelpTogglesAndQuitLevel()
     {
         var play = new Play().ToGame();
-        play.Taps(Play.Tap(100, 400));
+        play.Run(Play.Tap(100, 400));
         play.Run("click game_button_pause", "wait 1");
         Assert.Equal("pause", play.View);
         play.Run("click pause_button_vibration");
@@ -221,7 +221,7 @@ public class JobTests
         Assert.Equal("game", play.View);
         Assert.Equal("game_hit_show_idle", play.Ui.view_game_hit_a_1.GetComponent<Animator>().state);
         Assert.Equal("game_hit_hidden", play.Ui.view_game_hit_a_2.GetComponent<Animator>().state);
-        Assert.DoesNotContain("[vibrate]", play.Taps(Play.Tap(360, 20)));
+        Assert.DoesNotContain("[vibrate]", play.Run(Play.Tap(360, 20)));
 
         play.Run("click game_button_pause", "wait 1", "click pause_button_quit", "wait 0.6", "click pause_button_quit_cancel", "wait 0.6");
         Assert.NotNull(Play.Find("pause_button_resume"));
@@ -233,7 +233,7 @@ public class JobTests
     public void Win_MedalsSavedUnlockNextAndBack()
     {
         var play = new Play().ToGame();
-        play.Taps(Play.Tap(360, 20));
+        play.Run(Play.Tap(360, 20));
         play.Run("click game_button_hints", "wait 1.2");
         play.Win();
         Assert.Equal("win", play.View);

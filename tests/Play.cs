@@ -31,11 +31,11 @@ public class Play
 
     public bool Quit => host.Quit;
 
-    /// <summary>Runs the commands and returns what was printed meanwhile.</summary>
+    /// <summary>Runs the commands, a line each, and returns what was printed meanwhile.</summary>
     public string Run(params string[] commands)
     {
         int start = output.GetStringBuilder().Length;
-        foreach (var c in commands) host.Run(c);
+        foreach (var c in commands.SelectMany(c => c.Split('\n'))) host.Run(c);
         return output.ToString().Substring(start);
     }
 
@@ -78,8 +78,6 @@ public class Play
     {
         return $"touch 0 began {180 + x} {(pictureB ? 405 : 1105) + y}\ntouch 0 ended {180 + x} {(pictureB ? 405 : 1105) + y}";
     }
-
-    public string Taps(params string[] taps) => Run(string.Join("\n", taps).Split('\n'));
 
     public Play Win() { Run("key Q", "key Q", "key Q", "key Q", "key Q", "wait 5"); return this; }
     public Play Lose() { Run("key E", "key E", "key E", "wait 4"); return this; }

@@ -90,7 +90,7 @@ public class RuleTests
     public void Round_HintsRunOutAndTheirMedals()
     {
         var play = new Play().ToGame();
-        play.Run(Repeat("click game_button_hints\nwait 1.1", 3).Split('\n'));
+        play.Run(Repeat("click game_button_hints\nwait 1.1", 3));
         Assert.Equal("button_hints_0", Play.Sprite("game_button_hints"));
         Assert.False(play.Ui.view_game_button_hints.GetComponent<Button>().interactable);
         play.Win();
@@ -98,7 +98,7 @@ public class RuleTests
 
         var endless = new Play();
         endless.Logic.endlessHints = true;
-        endless.ToGame().Run(Repeat("click game_button_hints\nwait 1.1", 4).Split('\n'));
+        endless.ToGame().Run(Repeat("click game_button_hints\nwait 1.1", 4));
         Assert.True(endless.Ui.view_game_button_hints.GetComponent<Button>().interactable);
         endless.Win();
         Assert.Equal("medal_hints_null", Play.Sprite("win_icon_medal_hints"));
@@ -212,10 +212,10 @@ public class RuleTests
     public void Input_TapAgainstPanByTimeAndDistance()
     {
         var play = new Play().ToGame();
-        Assert.DoesNotContain("sfx", play.Run(("touch 0 began 280 1505\n" + Repeat("touch 0 stationary 280 1505", 13) + "\ntouch 0 ended 280 1505").Split('\n')));
+        Assert.DoesNotContain("sfx", play.Run(("touch 0 began 280 1505\n" + Repeat("touch 0 stationary 280 1505", 13) + "\ntouch 0 ended 280 1505")));
         Assert.DoesNotContain("sfx", play.Run("touch 0 began 280 1505", "touch 0 ended 350 1505"));
         Assert.Contains("sfx_hit_1", play.Run("touch 0 began 280 1505", "touch 0 ended 330 1505"));
-        Assert.Contains("sfx_miss", play.Taps(Play.Tap(100, 400)));
+        Assert.Contains("sfx_miss", play.Run(Play.Tap(100, 400)));
         Assert.DoesNotContain("sfx", play.Run("touch 0 began 540 1850", "touch 0 ended 540 1850"));
     }
 
@@ -305,7 +305,7 @@ public class RuleTests
         var play = new Play().ToLevels().Then("click levels_button_play", "wait 0.6");
         play.Run("touch 0 began 700 900", "touch 0 moved 600 900", "touch 0 moved 400 900", "touch 0 moved 200 900", "touch 0 ended 200 900", "wait 0.6");
         Assert.Equal("2/4", Play.Text("help_text_pages"));
-        play.Run(("touch 0 began 700 900\n" + Repeat("touch 0 stationary 700 900", 13) + "\ntouch 0 moved 400 900\ntouch 0 ended 400 900\nwait 0.6").Split('\n'));
+        play.Run(("touch 0 began 700 900\n" + Repeat("touch 0 stationary 700 900", 13) + "\ntouch 0 moved 400 900\ntouch 0 ended 400 900\nwait 0.6"));
         Assert.Equal("2/4", Play.Text("help_text_pages"));
         play.Run("touch 0 began 700 900 1 began 300 900", "touch 0 moved 400 900 1 moved 300 900", "wait 0.6");
         Assert.Equal("2/4", Play.Text("help_text_pages"));

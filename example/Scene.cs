@@ -124,6 +124,7 @@ public static class Scene
             var scroll = Field<ScrollRect>(ui, "view_game_mask_" + side + "_scroll");
             var image = Field<Image>(ui, "view_game_image_" + side);
             scroll.transform.SetParent(surface.transform, false);
+            scroll.gameObject.AddComponent<Image>(); // the mask's graphic
             var mask = (RectTransform)scroll.transform;
             mask.anchorMin = new Vector2(0, .5f); mask.anchorMax = new Vector2(1, .5f);
             mask.sizeDelta = new Vector2(-360, 510);

@@ -174,6 +174,7 @@ public class AdsController : MonoBehaviour {
             adLevelShow = false;
             adLevelShowCount++;
             adLevelPlayedLevels = 0; //reset
+            adLevelTargetTime = Time.time + adLevelTriggerTime; //reset
             // Allows AdLevelRequest to build a new ad next time.
             adLevelAdmobRequested = false; //reset
 

@@ -377,10 +377,9 @@ public class DataController : MonoBehaviour
                                         .First(x => x.Attribute("id").Value == id.ToString())
                                         .Descendants("diff"))
         {
-            // float.Parse uses the current culture, so the XML decimals are read with that
-            // culture's separator.
-            differenceCoords.Add(new Vector2(float.Parse(xDifference.Attribute("x").Value),
-                                             float.Parse(xDifference.Attribute("y").Value)));
+            // The XML decimals use a dot whatever the device's culture.
+            differenceCoords.Add(new Vector2(float.Parse(xDifference.Attribute("x").Value, System.Globalization.CultureInfo.InvariantCulture),
+                                             float.Parse(xDifference.Attribute("y").Value, System.Globalization.CultureInfo.InvariantCulture)));
         }
 
         return (differenceCoords);

@@ -19,7 +19,7 @@ public class GameInputController : MonoBehaviour
     /// </summary>
     public float touchPxTolerance = 60.0f;
     public float panTriggerTime   = 0.4f;
-    public float zoomSpeed        = 0.25f;
+    public float zoomSpeed        = 0.008f;
     public float panSpeed         = 0.004f;
 
     float zoomRatio;
@@ -170,14 +170,13 @@ public class GameInputController : MonoBehaviour
         if (touchState == TouchState.Zoom)
         {
             // Zoom comes from the change in finger distance since the last update. Example:
-            // distance 200 to 210 px with zoomSpeed 0.25 and deltaTime 0.02 adds 0.05 to
-            // zoomRatio.
+            // distance 200 to 210 px with zoomSpeed 0.008 adds 0.08 to zoomRatio.
             var prevMag    = (touch1LastPos - touch2LastPos).magnitude;
             var currMag    = (touch1.position - touch2.position).magnitude;
             var difference = currMag - prevMag;
 
             // zoomRatio stays within 0..1.
-            zoomRatio = Mathf.Clamp01(zoomRatio + difference * zoomSpeed * Time.deltaTime);
+            zoomRatio = Mathf.Clamp01(zoomRatio + difference * zoomSpeed);
             uiController.GameZoomUpdate(zoomRatio);
         }
     }
@@ -244,7 +243,7 @@ public class GameInputController : MonoBehaviour
             hitName = hit.gameObject.name;
 
             imageId = hitName.Equals("image_a") ? 1 :
-                      hitName.Equals("image_b") ? 2 : 0;
+                      hitName.Equals("image_b") ? 2 : imageId;
 
             if (hit.gameObject.CompareTag("GameDifference"))
             {

@@ -1428,8 +1428,8 @@ public class LogicController : MonoBehaviour
 
         // Each stored result is the new one only when it beats the saved one, otherwise 0
         // (Results.Null) is passed. For example, saved Silver and new Gold passes Gold, while
-        // saved Gold and new Silver passes 0. The in-memory level below is then overwritten with
-        // this run's results whether or not they were better.
+        // saved Gold and new Silver passes 0. The in-memory level's setters below likewise keep
+        // the better of the two.
         dataController.SaveGameResult(dataSelectedLevel.GetLevelId(), true, ((int)gameResultLives > (int)dataSelectedLevel.GetResultLives() ? gameResultLives : 0), ((int)gameResultTime > (int)dataSelectedLevel.GetResultTime() ? gameResultTime : 0),((int)gameResultHints > (int)dataSelectedLevel.GetResultHints() ? gameResultHints : 0), (gameResultPrize == true ? true : false), dataTotalHints);
         dataSelectedLevel.SetLevelUnlocked();
         dataSelectedLevel.SetResultLives(gameResultLives);

@@ -75,7 +75,7 @@ public class UiGridController : MonoBehaviour{
       if (column > columns - visibleColumns) {
         result = 1f;
       } else {
-        result = column * columnNormalizedUnit;
+        result = (column - 1) * columnNormalizedUnit;
       }
     }
 

@@ -43,6 +43,9 @@ public class UiSwipeSurface : MonoBehaviour{
             onSwipeRight.Invoke();
           }
         }
+      } else {
+        // A touch that began off a swipe surface, or has ended, gives no swipe.
+        flagSwiped = true;
       }
     }
   }

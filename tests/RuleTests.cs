@@ -58,9 +58,12 @@ public class RuleTests
         var level = data.GetXMLLevelData(3);
         Assert.Equal("Another Artist", level.GetCreditsAuthor());
         Assert.Equal("https://example.org/pictures/3", level.GetCreditsSource());
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         var diffs = data.GetXMLLevelDifferences(3);
+        System.Globalization.CultureInfo.CurrentCulture = culture;
         Assert.Equal(5, diffs.Count);
-        Assert.Equal((150f, 200f), (diffs[0].x, diffs[0].y));
+        Assert.Equal((150.5f, 200f), (diffs[0].x, diffs[0].y));
         Assert.Throws<InvalidOperationException>(() => data.GetXMLLevelData(4));
     }
 
@@ -139,6 +142,9 @@ public class RuleTests
         play.Run("wait 300");
         ads.AdLevelCheck();
         Assert.Contains("[ad] interstitial", Play.Printed(ads.AdLevelShow));
+        ads.AdLevelRequest();
+        ads.AdLevelCheck();
+        Assert.DoesNotContain("[ad]", Play.Printed(ads.AdLevelShow));
     }
 
     [Fact]
@@ -197,7 +203,8 @@ public class RuleTests
         var colours = play.Ui.view_settings_colors_grid.GetComponent<UiGridController>();
         Assert.True(colours.IsReady());
         Assert.Equal(3, colours.GetColumnFromId(5));
-        Assert.Equal(3 / 7f, play.Ui.view_settings_colors_grid_scroll.horizontalNormalizedPosition, 4);
+        Assert.Equal(2 / 7f, play.Ui.view_settings_colors_grid_scroll.horizontalNormalizedPosition, 4);
+        Assert.Equal(0f, colours.GetHorizontalNormalizedPosition(2));
         Assert.Equal(1f, colours.GetHorizontalNormalizedPosition(23));
         Assert.Equal(0f, colours.GetHorizontalNormalizedPosition(0));
 
@@ -308,6 +315,8 @@ public class RuleTests
         play.Run(("touch 0 began 700 900\n" + Repeat("touch 0 stationary 700 900", 13) + "\ntouch 0 moved 400 900\ntouch 0 ended 400 900\nwait 0.6"));
         Assert.Equal("2/4", Play.Text("help_text_pages"));
         play.Run("touch 0 began 700 900 1 began 300 900", "touch 0 moved 400 900 1 moved 300 900", "wait 0.6");
+        Assert.Equal("2/4", Play.Text("help_text_pages"));
+        play.Run("touch 0 began 700 900", "touch 0 ended 700 900", "touch 0 began 700 1700", "touch 0 moved 400 1700", "touch 0 ended 400 1700", "wait 0.6");
         Assert.Equal("2/4", Play.Text("help_text_pages"));
     }
 }

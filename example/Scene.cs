@@ -90,7 +90,7 @@ public static class Scene
             if (isView || f.Name.Contains("_group_")) Stretch(go);
             else Place(go, new Vector2(.5f, 1), new Vector2(0, -100), new Vector2(100, 100));
             if (f.FieldType == typeof(GameObject)) { go.AddComponent<CanvasGroup>(); go.AddComponent<UiFader>(); }
-            if (Regex.IsMatch(f.Name, "_(button|sprite|icon|hit|miss)_") || f.FieldType == typeof(Image) || f.FieldType == typeof(Button)) go.AddComponent<Image>();
+            if (Regex.IsMatch(f.Name, "_(button|sprite|icon|hit|miss|mask)_") || f.FieldType == typeof(Image) || f.FieldType == typeof(Button)) go.AddComponent<Image>();
             if (f.Name.Contains("_button_")) go.AddComponent<Button>();
             if (f.FieldType != typeof(GameObject) && go.GetComponent(f.FieldType) == null) go.AddComponent(f.FieldType);
             f.SetValue(ui, f.FieldType == typeof(GameObject) ? go : (object)go.GetComponent(f.FieldType));
@@ -124,7 +124,6 @@ public static class Scene
             var scroll = Field<ScrollRect>(ui, "view_game_mask_" + side + "_scroll");
             var image = Field<Image>(ui, "view_game_image_" + side);
             scroll.transform.SetParent(surface.transform, false);
-            scroll.gameObject.AddComponent<Image>(); // the mask's graphic
             var mask = (RectTransform)scroll.transform;
             mask.anchorMin = new Vector2(0, .5f); mask.anchorMax = new Vector2(1, .5f);
             mask.sizeDelta = new Vector2(-360, 510);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -58,10 +59,10 @@ public class RuleTests
         var level = data.GetXMLLevelData(3);
         Assert.Equal("Another Artist", level.GetCreditsAuthor());
         Assert.Equal("https://example.org/pictures/3", level.GetCreditsSource());
-        var culture = System.Globalization.CultureInfo.CurrentCulture;
-        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         var diffs = data.GetXMLLevelDifferences(3);
-        System.Globalization.CultureInfo.CurrentCulture = culture;
+        CultureInfo.CurrentCulture = culture;
         Assert.Equal(5, diffs.Count);
         Assert.Equal((150.5f, 200f), (diffs[0].x, diffs[0].y));
         Assert.Throws<InvalidOperationException>(() => data.GetXMLLevelData(4));

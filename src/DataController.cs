@@ -274,11 +274,10 @@ public class DataController : MonoBehaviour
         // If it's locked assign 0, if it's unlocked or prizeable assign 1, if it has a prize assign 2
         for (var i = 1; i <= dataTotalLevels; i++)
         {
-            // Despite its name, this is true when the level is unlocked.
-            var levelStatusLocked = PlayerPrefs.GetInt(prefixLevelUnlocked + i, 0)     > 0;
-            var levelStatusPrize  = PlayerPrefs.GetInt(prefixLevelPrize    + i, 0)     > 0;
+            var levelStatusUnlocked = PlayerPrefs.GetInt(prefixLevelUnlocked + i, 0)     > 0;
+            var levelStatusPrize    = PlayerPrefs.GetInt(prefixLevelPrize    + i, 0)     > 0;
 
-            if (levelStatusLocked == true)
+            if (levelStatusUnlocked == true)
             {
                 dataLevelsGrid[i - 1] = levelStatusPrize ? 2 : 1;
                 dataLevelsUnlocked++;
@@ -364,7 +363,7 @@ public class DataController : MonoBehaviour
                              (Results)PlayerPrefs.GetInt(prefixLevelResultLives + id, 0),
                              (Results)PlayerPrefs.GetInt(prefixLevelResultTime  + id, 0),
                              (Results)PlayerPrefs.GetInt(prefixLevelResultHints + id, 0),
-                             PlayerPrefs.GetInt(prefixLevelPrize                + id, 0) > 0 ? true : false);
+                             PlayerPrefs.GetInt(prefixLevelPrize                + id, 0) > 0);
     }
 
 

@@ -1064,7 +1064,7 @@ public class LogicController : MonoBehaviour
 
             // The size and format given here are replaced by LoadImage. The picture is saved as a PNG
             // file in the persistent data path before the texture is destroyed.
-            Texture2D texture2D = new Texture2D(720, 510, TextureFormat.RGB24, false);
+            Texture2D texture2D = new Texture2D(UiController.GAME_PICTURE_WIDTH, UiController.GAME_PICTURE_HEIGHT, TextureFormat.RGB24, false);
             texture2D.LoadImage(Resources.Load<TextAsset>("level_" + dataSelectedLevel.GetLevelId() + "_b").bytes);
             System.IO.File.WriteAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "level_" + dataSelectedLevel.GetLevelId() + ".png"), texture2D.EncodeToPNG());
             Destroy(texture2D);
@@ -1323,23 +1323,23 @@ public class LogicController : MonoBehaviour
         // ShouldRate is read once per game end. The Win and Lose buttons use it to go to the level
         // list, where the like prompt opens, instead of going on to loading and an ad.
         modalShowLike = promoController.ShouldRate();
-        var GODelay = 0f;
+        var gameOverDelay = 0f;
         //Calculate delay for zoom
         if (uiController.GameIsZoomActive())
         {
-            GODelay = durationGameoverZoomDelay;
+            gameOverDelay = durationGameoverZoomDelay;
         }
         uiController.GameZoomReset();
 
         if (result)
         {
-            Invoke("GameOverWin", durationGameover + GODelay);
+            Invoke("GameOverWin", durationGameover + gameOverDelay);
         }
         else
         {
-            Invoke("GameOverLose", durationGameover + GODelay);
+            Invoke("GameOverLose", durationGameover + gameOverDelay);
             // The lose sound starts at 0.4s, before the lose screen appears at durationGameover.
-            Invoke("GameOverLoseSfx", 0.4f + GODelay);
+            Invoke("GameOverLoseSfx", 0.4f + gameOverDelay);
         }
     }
 
@@ -1430,7 +1430,7 @@ public class LogicController : MonoBehaviour
         // (Results.Null) is passed. For example, saved Silver and new Gold passes Gold, while
         // saved Gold and new Silver passes 0. The in-memory level's setters below likewise keep
         // the better of the two.
-        dataController.SaveGameResult(dataSelectedLevel.GetLevelId(), true, ((int)gameResultLives > (int)dataSelectedLevel.GetResultLives() ? gameResultLives : 0), ((int)gameResultTime > (int)dataSelectedLevel.GetResultTime() ? gameResultTime : 0),((int)gameResultHints > (int)dataSelectedLevel.GetResultHints() ? gameResultHints : 0), (gameResultPrize == true ? true : false), dataTotalHints);
+        dataController.SaveGameResult(dataSelectedLevel.GetLevelId(), true, (gameResultLives > dataSelectedLevel.GetResultLives() ? gameResultLives : 0), (gameResultTime > dataSelectedLevel.GetResultTime() ? gameResultTime : 0),(gameResultHints > dataSelectedLevel.GetResultHints() ? gameResultHints : 0), gameResultPrize, dataTotalHints);
         dataSelectedLevel.SetLevelUnlocked();
         dataSelectedLevel.SetResultLives(gameResultLives);
         dataSelectedLevel.SetResultTime(gameResultTime);

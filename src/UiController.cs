@@ -1349,10 +1349,10 @@ public class UiController : MonoBehaviour
         // Both mask scrolls receive the position read from scroll A, which keeps the two pictures
         // panned identically; each axis is clamped to 0..1 so a large delta cannot push past an
         // edge.
-        float vert = Mathf.Clamp01(view_game_mask_a_scroll.normalizedPosition.x + positionDelta.x * speed);
-        float hori = Mathf.Clamp01(view_game_mask_a_scroll.normalizedPosition.y + positionDelta.y * speed);
-        view_game_mask_a_scroll.normalizedPosition = new Vector2(vert, hori);
-        view_game_mask_b_scroll.normalizedPosition = new Vector2(vert, hori);
+        float hori = Mathf.Clamp01(view_game_mask_a_scroll.normalizedPosition.x + positionDelta.x * speed);
+        float vert = Mathf.Clamp01(view_game_mask_a_scroll.normalizedPosition.y + positionDelta.y * speed);
+        view_game_mask_a_scroll.normalizedPosition = new Vector2(hori, vert);
+        view_game_mask_b_scroll.normalizedPosition = new Vector2(hori, vert);
     }
 
     public void GameZoomUpdate(float t)
@@ -1366,10 +1366,10 @@ public class UiController : MonoBehaviour
         view_game_text_zoom.text = (int) (t*100) + "%";
         
         // needed to fix image position to fit 2 mask scrolls
-        float vert = Mathf.Clamp01(view_game_mask_a_scroll.normalizedPosition.x);
-        float hori = Mathf.Clamp01(view_game_mask_a_scroll.normalizedPosition.y);
-        view_game_mask_a_scroll.normalizedPosition = new Vector2(vert, hori);
-        view_game_mask_b_scroll.normalizedPosition = new Vector2(vert, hori);
+        float hori = Mathf.Clamp01(view_game_mask_a_scroll.normalizedPosition.x);
+        float vert = Mathf.Clamp01(view_game_mask_a_scroll.normalizedPosition.y);
+        view_game_mask_a_scroll.normalizedPosition = new Vector2(hori, vert);
+        view_game_mask_b_scroll.normalizedPosition = new Vector2(hori, vert);
     }
 
     public void GameShowHit(int total, int id)

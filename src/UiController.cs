@@ -890,15 +890,15 @@ public class UiController : MonoBehaviour
     public void StateLevelsSelectSlot(LevelData levelData)
     {
         // handling hilite over selected slot
-        string zId = levelData.GetLevelId().ToString();
+        int zId = levelData.GetLevelId();
         if (view_levels_slot_selector == null)
         {
             // Grid child index is level id minus one, which assumes slots are in level order with
             // nothing else in the grid.
-            view_levels_slot_selector = Instantiate(prefabSlotSelector, view_levels_grid.transform.GetChild(int.Parse(zId) - 1), false);
+            view_levels_slot_selector = Instantiate(prefabSlotSelector, view_levels_grid.transform.GetChild(zId - 1), false);
             view_levels_slot_selector.name = "level_selector";
         }
-        else view_levels_slot_selector.transform.SetParent(view_levels_grid.transform.GetChild(int.Parse(zId) - 1), false);
+        else view_levels_slot_selector.transform.SetParent(view_levels_grid.transform.GetChild(zId - 1), false);
         
         // Set as last sibling so the selector draws above the slot.
         view_levels_slot_selector.transform.SetAsLastSibling();
@@ -1575,14 +1575,12 @@ public class UiController : MonoBehaviour
         // The hint shows on one picture, chosen at random.
         if (Random.value > .5f)
         {
-            Vector2 newPosA = GetRectPositionFromWorldPoint(pa);
-            particles_hint.GetComponent<RectTransform>().localPosition = newPosA;
+            particles_hint.GetComponent<RectTransform>().localPosition = GetRectPositionFromWorldPoint(pa);
             particles_hint.Play();
         }
         else
         {
-            Vector2 newPosB = GetRectPositionFromWorldPoint(pb);
-            particles_hint.GetComponent<RectTransform>().localPosition = newPosB;
+            particles_hint.GetComponent<RectTransform>().localPosition = GetRectPositionFromWorldPoint(pb);
             particles_hint.Play();
         }
     }

@@ -260,7 +260,7 @@ public class GameInputController : MonoBehaviour
     }
 
 
-    System.Collections.Generic.List<RaycastResult> RaycastUi(Vector2 position)
+    List<RaycastResult> RaycastUi(Vector2 position)
     {
         var pointer           = new PointerEventData(EventSystem.current);
         var results           = new List<RaycastResult>();

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-#if UNITY_ANDROID && !UNITY_EDITOR
-#endif
-
 public struct SSH_IntVector2
 {
     public int width;

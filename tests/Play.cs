@@ -34,9 +34,7 @@ public class Play
     /// <summary>Runs the commands, a line each, and returns what was printed meanwhile.</summary>
     public string Run(params string[] commands)
     {
-        int start = output.GetStringBuilder().Length;
-        foreach (var c in commands.SelectMany(c => c.Split('\n'))) host.Run(c);
-        return output.ToString().Substring(start);
+        return Printed(() => { foreach (var c in commands.SelectMany(c => c.Split('\n'))) host.Run(c); });
     }
 
     /// <summary>What the action printed.</summary>
